@@ -12,93 +12,93 @@ namespace App
         /// <summary>
         /// 名称
         /// </summary>
-        public string Name() { return name; }
-        public void Name(string value) { name = value; }
+        public string Name { get { return name; } set { name = value; } }
         private string name;
 
         /// <summary>
         /// 大小
         /// </summary>
-        public int Size() { return size; }
-        public void Size(int value) { size = value; }
+        public int Size { get { return size; } set { size = value; } }
         private int size;
 
         /// <summary>
         /// 引用类信息
         /// </summary>
-        public Record2 Element() { return element; }
-        public void Element(Record2 value) { element = value; }
+        public Record2 Element { get { return element; } set { element = value; } }
         private Record2 element;
 
         /// <summary>
         /// 种类
         /// </summary>
-        public string Kind() { return kind; }
-        public void Kind(string value) { kind = value; }
+        public string Kind { get { return kind; } set { kind = value; } }
         private string kind;
 
         /// <summary>
         /// 文本
         /// </summary>
-        public string Text() { return text; }
-        public void Text(string value) { text = value; }
+        public string Text { get { return text; } set { text = value; } }
         private string text;
 
         /// <summary>
         /// 字符串栈
         /// </summary>
-        public Stack<string> Stack() { return stack; }
-        public void Stack(Stack<string> value) { stack = value; }
+        public Stack<string> Stack { get { return stack; } set { stack = value; } }
         private Stack<string> stack;
 
         /// <summary>
         /// 父节点
         /// </summary>
-        public Token Parent()
+        public Token Parent
         {
-            // Returns a new empty Token instead of null, so chains like Parent().Parent().Name()
-            // never throw. The new token is not stored, so changes to it do not reach this one.
-            if (parent == null)
+            get
             {
-                return new Token();
-            }
+                // Returns a new empty Token instead of null, so chains like Parent.Parent.Name
+                // never throw. The new token is not stored, so changes to it do not reach this one.
+                if (parent == null)
+                {
+                    return new Token();
+                }
 
-            return parent;
+                return parent;
+            }
+            set { parent = value; }
         }
 
-        public void Parent(Token value) { parent = value; }
         private Token parent;
 
         /// <summary>
         /// 子节点
         /// </summary>
-        public Token Child()
+        public Token Child
         {
-            // Same rule as Parent: a missing child reads as a fresh empty Token that is not kept.
-            if (child == null)
+            get
             {
-                return new Token();
-            }
+                // Same rule as Parent: a missing child reads as a fresh empty Token that is not kept.
+                if (child == null)
+                {
+                    return new Token();
+                }
 
-            return child;
+                return child;
+            }
+            set { child = value; }
         }
 
-        public void Child(Token value) { child = value; }
         private Token child;
 
         public Token()
         {
-            // Non-null defaults, so Name().Length and the keyword tests never meet null.
-            Name(string.Empty);
-            Kind(string.Empty);
-            Text(string.Empty);
-            Stack(new Stack<string>());
+            // Non-null defaults, so Name.Length and the keyword tests never meet null.
+            Name = string.Empty;
+            Kind = string.Empty;
+            Text = string.Empty;
+            Stack = new Stack<string>();
         }
 
         /// <summary>
         /// 是否为数据域表达式
         /// </summary>
-        public bool IsSimpleKeyword() { return simpleKeywords.Contains(Name()); }
+        public bool IsSimpleKeyword() { return simpleKeywords.Contains(Name); }
         /// <summary>
         /// Built once, when the type is first used.
         /// </summary>
@@ -107,7 +107,7 @@ namespace App
         /// <summary>
         /// 是否为运算符
         /// </summary>
-        public bool IsTypeKeyword() { return typeKeywords.Contains(Name()); }
+        public bool IsTypeKeyword() { return typeKeywords.Contains(Name); }
         private static string[] typeKeywords = new string[]
         {
             Resources.StringTable.GetString40(),  Resources.StringTable.GetString41(),  Resources.StringTable.GetString42(),  Resources.StringTable.GetString43(),  Resources.StringTable.GetString44(),  Resources.StringTable.GetString45(),
@@ -118,7 +118,7 @@ namespace App
         /// <summary>
         /// 是否为分割域
         /// </summary>
-        public bool IsPrimitive() { return Name().Length == 1 ? primitiveChars.Contains(Name()[0]) : primitiveWords.Contains(Name()); }
+        public bool IsPrimitive() { return Name.Length == 1 ? primitiveChars.Contains(Name[0]) : primitiveWords.Contains(Name); }
         /// <summary>
         /// One-character names are looked up by character in this string. Longer names are looked
         /// up in primitiveWords.
@@ -137,11 +137,11 @@ namespace App
         /// </summary>
         public bool IsNumeric()
         {
-            if (Name().Length == 0) { return false; }
-            if (Name() == Resources.StringTable.GetString34() || Name() == Resources.StringTable.GetString35()) { return true; }
+            if (Name.Length == 0) { return false; }
+            if (Name == Resources.StringTable.GetString34() || Name == Resources.StringTable.GetString35()) { return true; }
             // Only the first character is checked, so 1abc counts as numeric. An empty name never
             // does.
-            return Char.IsDigit(Name()[0]);
+            return Char.IsDigit(Name[0]);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace App
         {
             // True only when both parent and grandparent carry that name. A missing one reads with
             // the empty default name.
-            return Parent().Name() == Resources.StringTable.GetString20() && Parent().Parent().Name() == Resources.StringTable.GetString20();
+            return Parent.Name == Resources.StringTable.GetString20() && Parent.Parent.Name == Resources.StringTable.GetString20();
         }
     }
 }

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace App
+{
+    /// <summary>
+    /// 类单元
+    /// </summary>
+    public class Document : Record2
+    {
+        /// <summary>
+        /// 类型代码
+        /// </summary>
+        public string Code;
+
+        /// <summary>
+        /// 级别
+        /// </summary>
+        public int Level;
+
+        /// <summary>
+        /// 结束行
+        /// </summary>
+        public int Rank;
+
+        /// <summary>
+        /// 函数表
+        /// </summary>
+        public List<Item> Items = new List<Item>();
+
+        /// <summary>
+        /// 成员表
+        /// </summary>
+        public List<Group> Groups = new List<Group>();
+
+        /// <summary>
+        /// 声明表
+        /// </summary>
+        public List<Task> GetTasks() { return tasks; }
+        private List<Task> tasks = new List<Task>();
+
+        /// <summary>
+        /// 局部变量表
+        /// </summary>
+        public List<Task> GetPending() { return pending; }
+        private List<Task> pending = new List<Task>();
+
+        /// <summary>
+        /// 说明表
+        /// </summary>
+        public List<Task> GetDone() { return done; }
+        private List<Task> done = new List<Task>();
+
+        /// <summary>
+        /// 注册键
+        /// </summary>
+        public string Label() { return Compose(Code, Level); }
+
+        public static string Compose(string title, int number)
+        {
+            return title + "#" + number;
+        }
+
+        /// <summary>
+        /// 读取前清空
+        /// </summary>
+        public void Plan()
+        {
+            Items.Clear();
+            Groups.Clear();
+            tasks.Clear();
+            pending.Clear();
+            done.Clear();
+        }
+
+        /// <summary>
+        /// 读取后补全范围
+        /// </summary>
+        public void Finish()
+        {
+            // A name declared without a range holds in its routine, or else in the whole unit.
+            foreach (var task in tasks.Concat(pending).Where(t => t.Status() == 0 && t.Progress() == 0))
+            {
+                var item = task.GetItem();
+                task.SetStatus(item != null ? item.Weight : Weight);
+                task.SetProgress(item != null ? item.Number : Rank);
+            }
+        }
+
+        /// <summary>
+        /// 名称查找
+        /// </summary>
+        public Record2 FindByName(string name, int line)
+        {
+            Record2 found = Groups.FirstOrDefault(group => ((Record2)group).Key == name);
+            if (found == null)
+            {
+                found = Items.FirstOrDefault(item => item.Key == name);
+            }
+
+            if (found == null)
+            {
+                found = tasks.FirstOrDefault(task => task.Key == name && task.Status() <= line && task.Progress() >= line);
+            }
+
+            return found;
+        }
+
+        /// <summary>
+        /// 打印引用
+        /// </summary>
+        public void Commit()
+        {
+            var elements = new Record2[] { this }.Concat(Items).Concat(Groups).Concat(tasks);
+            foreach (var element in elements)
+            {
+                foreach (var tag in element.GetEntries())
+                {
+                    Program.AddWarning("{0}: used by {1} {2} {3}, line {4}", element.Key, tag.Name, tag.Size, tag.Kind, tag.Amount);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace App
+{
+    /// <summary>
+    /// 引用位置
+    /// </summary>
+    public class Tag
+    {
+        /// <summary>
+        /// 引用行
+        /// </summary>
+        public int Amount;
+
+        /// <summary>
+        /// 引用类名称
+        /// </summary>
+        public string Kind;
+
+        /// <summary>
+        /// 引用类代码
+        /// </summary>
+        public string Name;
+
+        /// <summary>
+        /// 引用类级别
+        /// </summary>
+        public int Size;
+    }
+}

@@ -1,0 +1,49 @@
+namespace App
+{
+    /// <summary>
+    /// 声明名称
+    /// </summary>
+    public class Task : Record2
+    {
+        /// <summary>
+        /// 类型名称
+        /// </summary>
+        public string GetTitle() { return title; }
+        public void SetTitle(string value) { title = value; }
+        private string title;
+
+        /// <summary>
+        /// 类型级别
+        /// </summary>
+        public int Priority() { return priority; }
+        public void SetPriority(int value) { priority = value; }
+        private int priority;
+
+        /// <summary>
+        /// 有效范围首行
+        /// </summary>
+        public int Status() { return status; }
+        public void SetStatus(int value) { status = value; }
+        private int status;
+
+        /// <summary>
+        /// 有效范围末行 (inclusive)
+        /// </summary>
+        public int Progress() { return progress; }
+        public void SetProgress(int value) { progress = value; }
+        private int progress;
+
+        /// <summary>
+        /// 所属类
+        /// </summary>
+        public void SetDocument(Document value) { document = value; }
+        private Document document;
+
+        /// <summary>
+        /// 所属函数 - null outside a routine
+        /// </summary>
+        public Item GetItem() { return item; }
+        public void SetItem(Item value) { item = value; }
+        private Item item;
+    }
+}
