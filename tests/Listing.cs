@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using App;
 using Resources;
+using Xunit;
+
+// Program keeps its warnings and settings in static fields, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Security.Tests
 {

@@ -1,10 +1,10 @@
 using System.Linq;
 using App;
+using Resources;
 using Xunit;
 
 namespace Security.Tests
 {
-    [Collection("Program")]
     public class LoaderTests
     {
         [Fact]
@@ -37,13 +37,39 @@ namespace Security.Tests
         [Fact]
         public void ReadingFailureKeepsFirstFailingLine()
         {
+            Assert.Equal(2, FailingLine(Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k")));
+            Assert.Equal(0, FailingLine(Listing.Open("A", 1, "k").Replace("1", "one"), Listing.Close()));
+            Assert.Equal(1, FailingLine("", Listing.Close()));
+        }
+
+        private static int FailingLine(params string[] lines)
+        {
             Listing.Reset();
-            var lines = new[] { Listing.Open("A", 1, "k"), Listing.Close(), "", Listing.Open("A", 1, "k"), Listing.Close() };
-
             new ScriptLoader(lines);
-
             Assert.True(Program.Settings.HasItems());
-            Assert.Equal(3, Program.Settings.count);
+            return Program.Settings.count;
+        }
+
+        [Fact]
+        public void BlockEntriesAndExtendedRange()
+        {
+            Listing.Reset();
+            var lines = new[]
+            {
+                Listing.Open("A", 1, "k"),
+                Listing.Block(),
+                "    x : B 2",
+                "      y : B 2",
+                Listing.Block() + " " + StringTable.GetString160(),
+                "    w : C 3",
+                "  " + StringTable.GetString9() + " more",
+                Listing.Close(),
+            };
+
+            var loader = new ScriptLoader(lines);
+
+            var tasks = loader.Units()[0].GetTasks().Select(t => string.Join(" ", t.Key, t.GetTitle(), t.Priority(), t.Status(), t.Progress()));
+            Assert.Equal(new[] { "x B 2 0 7", "w C 3 4 7" }, tasks);
         }
     }
 }

@@ -1,0 +1,44 @@
+using App;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class ModelTests
+    {
+        private static Task Declare(Document unit, string key, Item item, int first, int last)
+        {
+            var task = new Task();
+            task.Key = key;
+            task.SetItem(item);
+            task.SetStatus(first);
+            task.SetProgress(last);
+            unit.GetTasks().Add(task);
+            return task;
+        }
+
+        [Fact]
+        public void FinishGivesRangesAndFindByNameHonoursThem()
+        {
+            var unit = new Document { Weight = 10, Rank = 30 };
+            var routine = new Item { Key = "r", Weight = 12, Number = 15 };
+            unit.Items.Add(routine);
+            var member = new Group();
+            ((Record2)member).Key = "m";
+            member.Key = "value";
+            unit.Groups.Add(member);
+            var inRoutine = Declare(unit, "a", routine, 0, 0);
+            var inUnit = Declare(unit, "b", null, 0, 0);
+            var ranged = Declare(unit, "c", null, 20, 22);
+
+            unit.Finish();
+
+            Assert.Equal(new[] { 12, 15 }, new[] { inRoutine.Status(), inRoutine.Progress() });
+            Assert.Equal(new[] { 10, 30 }, new[] { inUnit.Status(), inUnit.Progress() });
+            Assert.Equal(new[] { 20, 22 }, new[] { ranged.Status(), ranged.Progress() });
+            Assert.Same(member, unit.FindByName("m", 0));
+            Assert.Same(routine, unit.FindByName("r", 0));
+            Assert.Same(ranged, unit.FindByName("c", 22));
+            Assert.Null(unit.FindByName("c", 23));
+        }
+    }
+}
