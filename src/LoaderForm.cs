@@ -44,9 +44,10 @@ namespace App
 
                 if (Program.Settings.HasItems())
                 {
+                    // The index can lie past the last line when a reader of the first pass failed.
                     var index = Program.Settings.count;
-                    var text = index < Program.Settings.items.Count ? Program.Settings.items[index] : string.Empty;
-                    Program.AddWarning("Reading failed at line {0}: {1}", index, text);
+                    var message = "Reading failed at line " + index;
+                    Program.Warnings.Add(index < Program.Settings.items.Count ? message + ": " + Program.Settings.items[index] : message);
                 }
 
                 new ResultForm().Show(this);
