@@ -143,7 +143,7 @@ namespace App {
                     StringBuilder builder = new StringBuilder();
                     int commentIndex = this.Lines[i].IndexOf(StringTable.GetString0());
                     for (int j = 0; (j < this.Lines[i].Length); j = (j + 1)) {
-                        // A '{' at or after the comment marker does not open a block.
+                        // A brace at or after the comment marker neither opens nor closes a block.
                         if (((this.Lines[i][j] == '{') 
                                     && ((commentIndex == -1) 
                                         || (commentIndex > j)))) {
@@ -155,7 +155,9 @@ namespace App {
                         else {
                             builder.Append(' ');
                         }
-                        if ((this.Lines[i][j] == '}')) {
+                        if (((this.Lines[i][j] == '}') 
+                                    && ((commentIndex == -1) 
+                                        || (commentIndex > j)))) {
                             depth--;
                         }
                     }

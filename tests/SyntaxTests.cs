@@ -22,9 +22,10 @@ namespace Security.Tests
         {
             var file = Run(new Document(), new Dictionary<string, Document>(),
                 "a{b}c", "d {", "inner", "} e",
-                "f " + StringTable.GetString0() + " gone",
+                "f " + StringTable.GetString0() + " gone }",
                 "q '//' // z " + StringTable.GetString0(),
-                "say 'it''s' \"x y\" u" + StringTable.GetString2() + "v");
+                "say 'it''s' \"x y\" u" + StringTable.GetString2() + "v",
+                "{ h }");
 
             var tokens = file.Tokens.Select(t => t.Size + ":" + t.Name);
             Assert.Equal(new[] { "10:a", "10:c", "11:d", "13:e", "14:f", "15:q", "15:''", "16:say", "16:''", "16:x y", "16:u", "16:" + StringTable.GetString2(), "16:v" }, tokens);
