@@ -70,6 +70,8 @@ namespace App
             // lines is set above before the worker starts, because WriteIndex reads it. The
             // constructor does not wait for the index to be written.
             worker.DoWork += new System.ComponentModel.DoWorkEventHandler(WriteIndex);
+            // A failure to write the index is shown once the worker completes.
+            worker.RunWorkerCompleted += (sender, e) => { if (e.Error != null) MessageBox.Show(e.Error.Message); };
             worker.RunWorkerAsync();
 
             var reporter = new ElapsedReporter(Program.LoaderForm.e());
