@@ -34,20 +34,23 @@ namespace Security.Tests
             Assert.Equal(string.Format("{0}: used by A 1 {1}, line 3", b.Key, a.Key), used[1]);
         }
 
-        [Fact]
-        public void ReadingFailureKeepsFirstFailingLine()
+        // One listing a case: each loader writes the line index to the same files in the background,
+        // and xunit waits for that worker only at the end of a case.
+        public static readonly TheoryData<int, string[]> FailingListings = new TheoryData<int, string[]>
         {
-            Assert.Equal(2, FailingLine(Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k")));
-            Assert.Equal(0, FailingLine(Listing.Open("A", 1, "k").Replace("1", "one"), Listing.Close()));
-            Assert.Equal(1, FailingLine("", Listing.Close()));
-        }
+            { 2, new[] { Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k"), Listing.Close(), Listing.Open("A", 1, "k") } },
+            { 0, new[] { Listing.Open("A", 1, "k").Replace("1", "one"), Listing.Close() } },
+            { 1, new[] { "", Listing.Close() } },
+        };
 
-        private static int FailingLine(params string[] lines)
+        [Theory]
+        [MemberData(nameof(FailingListings))]
+        public void ReadingFailureKeepsFirstFailingLine(int failing, string[] lines)
         {
             Listing.Reset();
             new ScriptLoader(lines);
             Assert.True(Program.Settings.HasItems());
-            return Program.Settings.count;
+            Assert.Equal(failing, Program.Settings.count);
         }
 
         [Fact]
