@@ -6,7 +6,7 @@ namespace App
     /// <summary>
     /// 类单元
     /// </summary>
-    public class Document : Record2
+    public class Document : Element
     {
         /// <summary>
         /// 类型代码
@@ -90,9 +90,9 @@ namespace App
         /// <summary>
         /// 名称查找
         /// </summary>
-        public Record2 FindByName(string name, int line)
+        public Element FindByName(string name, int line)
         {
-            Record2 found = Groups.FirstOrDefault(group => ((Record2)group).Key == name);
+            Element found = Groups.FirstOrDefault(group => ((Element)group).Key == name);
             if (found == null)
             {
                 found = Items.FirstOrDefault(item => item.Key == name);
@@ -111,7 +111,7 @@ namespace App
         /// </summary>
         public void Commit()
         {
-            var elements = new Record2[] { this }.Concat(Items).Concat(Groups).Concat(tasks);
+            var elements = new Element[] { this }.Concat(Items).Concat(Groups).Concat(tasks);
             foreach (var element in elements)
             {
                 foreach (var tag in element.GetEntries())

@@ -3,7 +3,7 @@ namespace App
     /// <summary>
     /// 成员
     /// </summary>
-    public class Group : Record2
+    public class Group : Element
     {
         /// <summary>
         /// 编号
@@ -11,7 +11,7 @@ namespace App
         public int Id;
 
         /// <summary>
-        /// 成员值 - Record2.Key holds the member's name
+        /// 成员值 - Element.Key holds the member's name
         /// </summary>
         public new string Key;
     }

@@ -3,7 +3,7 @@ namespace App
     /// <summary>
     /// 函数
     /// </summary>
-    public class Item : Record2
+    public class Item : Element
     {
         /// <summary>
         /// 结束行

@@ -174,7 +174,7 @@ namespace App
             {
                 var head = parts[0].Split('{');
                 var group = new Group();
-                ((Record2)group).Key = parts[2].Trim();
+                ((Element)group).Key = parts[2].Trim();
                 group.Id = int.Parse(head[1].Trim());
                 group.Key = parts[3].Trim();
 
@@ -202,7 +202,7 @@ namespace App
             name = parts[0];
 
             var item = new Item();
-            ((Record2)item).Key = name;
+            item.Key = name;
             item.Weight = lineIndex;
 
             return item;

@@ -220,7 +220,7 @@ namespace App {
                 Document document = null;
                 if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
                     string itemName = l.Child.Child.Name;
-                    IEnumerable<Item> items = document.Items.Where<Item>(p => (((Record2)p).Key == itemName));
+                    IEnumerable<Item> items = document.Items.Where<Item>(p => (p.Key == itemName));
                     if ((items.Count<Item>() > 0)) {
                         l.Child.Child.Element = items.First<Item>();
                     }

@@ -3,7 +3,7 @@ namespace App
     /// <summary>
     /// 声明名称
     /// </summary>
-    public class Task : Record2
+    public class Task : Element
     {
         /// <summary>
         /// 类型名称

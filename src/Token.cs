@@ -24,8 +24,8 @@ namespace App
         /// <summary>
         /// 引用类信息
         /// </summary>
-        public Record2 Element { get { return element; } set { element = value; } }
-        private Record2 element;
+        public Element Element { get { return element; } set { element = value; } }
+        private Element element;
 
         /// <summary>
         /// 种类

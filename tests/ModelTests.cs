@@ -23,7 +23,7 @@ namespace Security.Tests
             var routine = new Item { Key = "r", Weight = 12, Number = 15 };
             unit.Items.Add(routine);
             var member = new Group();
-            ((Record2)member).Key = "m";
+            ((Element)member).Key = "m";
             member.Key = "value";
             unit.Groups.Add(member);
             var inRoutine = Declare(unit, "a", routine, 0, 0);

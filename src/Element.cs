@@ -5,7 +5,7 @@ namespace App
     /// <summary>
     /// 引用目标 - 单元、函数、成员与声明的基类
     /// </summary>
-    public class Record2
+    public class Element
     {
         /// <summary>
         /// 名称
