@@ -19,12 +19,12 @@ namespace App
         /// <summary>
         /// 第一遍耗时
         /// </summary>
-        public Label e() { return label1; }
+        public Label FirstPassLabel() { return label1; }
 
         /// <summary>
         /// 第二遍耗时
         /// </summary>
-        public Label F() { return label2; }
+        public Label SecondPassLabel() { return label2; }
 
         private void OnOpenClick(object sender, EventArgs e)
         {

@@ -74,7 +74,7 @@ namespace App
             worker.RunWorkerCompleted += (sender, e) => { if (e.Error != null) MessageBox.Show(e.Error.Message); };
             worker.RunWorkerAsync();
 
-            var reporter = new ElapsedReporter(Program.LoaderForm.e());
+            var reporter = new ElapsedReporter(Program.LoaderForm.FirstPassLabel());
 
             /* 解析 */
             lineIndex = 0;
@@ -88,7 +88,7 @@ namespace App
 
                 /* 处理 */
                 pool = new WorkerPool();
-                pool.Start2();
+                pool.Start();
                 Units().ForEach(QueueUnit);
                 pool.Stop();
             }
@@ -97,12 +97,12 @@ namespace App
                 Program.Settings.Fill(lines, lineIndex);
             }
 
-            reporter.ReportElapsed(Program.LoaderForm.e());
+            reporter.ReportElapsed(Program.LoaderForm.FirstPassLabel());
 
             /* 代码注入 */
-            reporter = new ElapsedReporter(Program.LoaderForm.F());
+            reporter = new ElapsedReporter(Program.LoaderForm.SecondPassLabel());
             pool = new WorkerPool();
-            pool.Start2();
+            pool.Start();
             foreach (var unit in Units())
             {
                 var reader = new ConfigReader();
@@ -114,7 +114,7 @@ namespace App
             }
 
             pool.Stop();
-            reporter.ReportElapsed(Program.LoaderForm.F());
+            reporter.ReportElapsed(Program.LoaderForm.SecondPassLabel());
         }
 
         private void WriteIndex(object sender, System.ComponentModel.DoWorkEventArgs e)

@@ -17,7 +17,7 @@ namespace App
         /// <summary>
         /// 启动
         /// </summary>
-        public void Start2()
+        public void Start()
         {
             for (int i = 0; i < Environment.ProcessorCount; i++)
             {

@@ -20,7 +20,7 @@ namespace Security.Tests
         {
             var done = 0;
             var pool = new WorkerPool();
-            pool.Start2();
+            pool.Start();
             pool.Enqueue(new Step { Work = () => { throw new InvalidOperationException(); } });
             for (int i = 0; i < 3; i++)
             {
