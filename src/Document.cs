@@ -79,11 +79,11 @@ namespace App
         public void Finish()
         {
             // A name declared without a range holds in its routine, or else in the whole unit.
-            foreach (var task in tasks.Concat(pending).Where(t => t.Status() == 0 && t.Progress() == 0))
+            foreach (var task in tasks.Concat(pending).Where(t => t.RangeStart() == 0 && t.RangeEnd() == 0))
             {
                 var item = task.GetItem();
-                task.SetStatus(item != null ? item.Weight : Weight);
-                task.SetProgress(item != null ? item.Number : Rank);
+                task.SetRangeStart(item != null ? item.Weight : Weight);
+                task.SetRangeEnd(item != null ? item.Number : Rank);
             }
         }
 
@@ -100,7 +100,7 @@ namespace App
 
             if (found == null)
             {
-                found = tasks.FirstOrDefault(task => task.Key == name && task.Status() <= line && task.Progress() >= line);
+                found = tasks.FirstOrDefault(task => task.Key == name && task.RangeStart() <= line && task.RangeEnd() >= line);
             }
 
             return found;

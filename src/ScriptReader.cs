@@ -255,15 +255,15 @@ namespace App
                         int.TryParse(parts[index + 2], out priority);
                     }
 
-                    // Status and Progress carry a line range in other tasks. There is none here,
+                    // RangeStart and RangeEnd carry a line range in other tasks. There is none here,
                     // so both are 0.
                     var task = new Task();
                     task.SetDocument(CurrentUnit());
                     task.SetItem(currentItem);
 
                     task.Weight = lineIndex;
-                    task.SetStatus(0);
-                    task.SetProgress(0);
+                    task.SetRangeStart(0);
+                    task.SetRangeEnd(0);
                     task.SetTitle(title);
                     task.Key = name;
                     task.SetPriority(priority);
@@ -325,9 +325,9 @@ namespace App
             task.SetItem(currentItem);
 
             task.Weight = lineIndex;
-            // Status and Progress take the range that InitBlockBounds set for this block.
-            task.SetStatus(rangeStart);
-            task.SetProgress(rangeEnd);
+            // RangeStart and RangeEnd take the range that InitBlockBounds set for this block.
+            task.SetRangeStart(rangeStart);
+            task.SetRangeEnd(rangeEnd);
 
             var parts = Split(line);
 
@@ -405,8 +405,8 @@ namespace App
                 FindLoopRange();
                 var task = new Task();
                 task.Weight = lineIndex;
-                task.SetStatus(rangeStart);
-                task.SetProgress(rangeEnd);
+                task.SetRangeStart(rangeStart);
+                task.SetRangeEnd(rangeEnd);
                 task.Key = Resources.StringTable.GetString13();
                 task.SetDocument(CurrentUnit());
                 task.SetTitle(Resources.StringTable.GetString169());
@@ -504,8 +504,8 @@ namespace App
                 FindAssignRange();
                 var task = new Task();
                 task.Weight = lineIndex;
-                task.SetStatus(rangeStart);
-                task.SetProgress(rangeEnd);
+                task.SetRangeStart(rangeStart);
+                task.SetRangeEnd(rangeEnd);
                 task.Key = line.Replace(Resources.StringTable.GetString175(), Resources.StringTable.GetString29()).Replace(';', ' ').Trim();
                 task.SetDocument(CurrentUnit());
                 task.SetTitle(Resources.StringTable.GetString169());
@@ -531,8 +531,8 @@ namespace App
                 {
                     var assignTask = new Task();
                     assignTask.Weight = lineIndex;
-                    assignTask.SetStatus(0);
-                    assignTask.SetProgress(0);
+                    assignTask.SetRangeStart(0);
+                    assignTask.SetRangeEnd(0);
                     assignTask.Key = value;
                     assignTask.SetDocument(CurrentUnit());
                     assignTask.SetTitle(Resources.StringTable.GetString169());
@@ -587,8 +587,8 @@ namespace App
                     {
                         var task = new Task();
                         task.Weight = lineIndex;
-                        task.SetStatus(0);
-                        task.SetProgress(0);
+                        task.SetRangeStart(0);
+                        task.SetRangeEnd(0);
                         task.Key = name;
                         task.SetDocument(CurrentUnit());
                         task.SetTitle(Resources.StringTable.GetString169());
@@ -647,8 +647,8 @@ namespace App
             var task = new Task();
             task.SetDocument(CurrentUnit());
             task.Weight = lineIndex;
-            task.SetStatus(0);
-            task.SetProgress(0);
+            task.SetRangeStart(0);
+            task.SetRangeEnd(0);
             task.SetTitle(title);
             task.Key = tempName;
             task.SetPriority(tempValue);

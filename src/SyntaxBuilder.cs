@@ -131,19 +131,19 @@ namespace App {
         }
         
         /// <summary>
-        /// Matches by key and by line range, inclusive at both ends. A task with Status() 10 and
-        /// Progress() 20 matches tokens on lines 10 through 20. Returns null when nothing matches.
+        /// Matches by key and by line range, inclusive at both ends. A task with RangeStart() 10 and
+        /// RangeEnd() 20 matches tokens on lines 10 through 20. Returns null when nothing matches.
         /// </summary>
         private Task FindTask(Token l, string m) {
             IEnumerable<Task> enumerable = this.Context.GetTasks().Where<Task>(p => ((p.Key == m) 
-                            && (p.Status() <= l.Size) 
-                            && (p.Progress() >= l.Size)));
+                            && (p.RangeStart() <= l.Size) 
+                            && (p.RangeEnd() >= l.Size)));
             return enumerable.FirstOrDefault<Task>();
         }
         
         private IEnumerable<Task> FindTasksInScope(Token l) {
-            IEnumerable<Task> enumerable = this.Context.GetPending().Where<Task>(p => ((p.Status() <= l.Size) 
-                            && (p.Progress() >= l.Size)));
+            IEnumerable<Task> enumerable = this.Context.GetPending().Where<Task>(p => ((p.RangeStart() <= l.Size) 
+                            && (p.RangeEnd() >= l.Size)));
             return enumerable;
         }
         
@@ -355,7 +355,7 @@ namespace App {
         public void PrintUnresolved() {
             foreach (Task current in this.Context.GetPending()) {
                 // Each line also repeats the total number of pending tasks.
-                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetTitle(), current.Status(), this.Context.GetPending().Count);
+                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetTitle(), current.RangeStart(), this.Context.GetPending().Count);
             }
         }
         

@@ -22,16 +22,16 @@ namespace App
         /// <summary>
         /// 有效范围首行
         /// </summary>
-        public int Status() { return status; }
-        public void SetStatus(int value) { status = value; }
-        private int status;
+        public int RangeStart() { return rangeStart; }
+        public void SetRangeStart(int value) { rangeStart = value; }
+        private int rangeStart;
 
         /// <summary>
         /// 有效范围末行 (inclusive)
         /// </summary>
-        public int Progress() { return progress; }
-        public void SetProgress(int value) { progress = value; }
-        private int progress;
+        public int RangeEnd() { return rangeEnd; }
+        public void SetRangeEnd(int value) { rangeEnd = value; }
+        private int rangeEnd;
 
         /// <summary>
         /// 所属类

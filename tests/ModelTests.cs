@@ -10,8 +10,8 @@ namespace Security.Tests
             var task = new Task();
             task.Key = key;
             task.SetItem(item);
-            task.SetStatus(first);
-            task.SetProgress(last);
+            task.SetRangeStart(first);
+            task.SetRangeEnd(last);
             unit.GetTasks().Add(task);
             return task;
         }
@@ -32,9 +32,9 @@ namespace Security.Tests
 
             unit.Finish();
 
-            Assert.Equal(new[] { 12, 15 }, new[] { inRoutine.Status(), inRoutine.Progress() });
-            Assert.Equal(new[] { 10, 30 }, new[] { inUnit.Status(), inUnit.Progress() });
-            Assert.Equal(new[] { 20, 22 }, new[] { ranged.Status(), ranged.Progress() });
+            Assert.Equal(new[] { 12, 15 }, new[] { inRoutine.RangeStart(), inRoutine.RangeEnd() });
+            Assert.Equal(new[] { 10, 30 }, new[] { inUnit.RangeStart(), inUnit.RangeEnd() });
+            Assert.Equal(new[] { 20, 22 }, new[] { ranged.RangeStart(), ranged.RangeEnd() });
             Assert.Same(member, unit.FindByName("m", 0));
             Assert.Same(routine, unit.FindByName("r", 0));
             Assert.Same(ranged, unit.FindByName("c", 22));

@@ -57,7 +57,7 @@ namespace Security.Tests
             var declared = new Task { Key = "p" };
             declared.SetTitle("B");
             declared.SetPriority(2);
-            declared.SetProgress(20);
+            declared.SetRangeEnd(20);
             unit.GetTasks().Add(declared);
             var defines = new Dictionary<string, Document> { { target.Label(), target } };
 
