@@ -114,9 +114,9 @@ namespace App {
         private void AddToken(string l, int m) {
             Token n = new Token();
             n.Name = l;
-            // Size holds the source line number. FindTask and FindTasksInScope compare it against
-            // a task's line range.
-            n.Size = m;
+            // FindTask and FindTasksInScope compare the source line number against a task's line
+            // range.
+            n.Line = m;
             this.Tokens.Add(n);
         }
         
@@ -231,7 +231,7 @@ namespace App {
         public void Report() {
             this.Lines.ForEach(line => Program.AddWarning(StringTable.GetString23(), line));
             Program.AddWarning(StringTable.GetString1());
-            this.Tokens.ForEach(node => Program.AddWarning(StringTable.GetString154(), node.Size, node.Name));
+            this.Tokens.ForEach(node => Program.AddWarning(StringTable.GetString154(), node.Line, node.Name));
         }
     }
 }

@@ -136,14 +136,14 @@ namespace App {
         /// </summary>
         private Task FindTask(Token l, string m) {
             IEnumerable<Task> enumerable = this.Context.GetTasks().Where<Task>(p => ((p.Key == m) 
-                            && (p.RangeStart() <= l.Size) 
-                            && (p.RangeEnd() >= l.Size)));
+                            && (p.RangeStart() <= l.Line) 
+                            && (p.RangeEnd() >= l.Line)));
             return enumerable.FirstOrDefault<Task>();
         }
         
         private IEnumerable<Task> FindTasksInScope(Token l) {
-            IEnumerable<Task> enumerable = this.Context.GetPending().Where<Task>(p => ((p.RangeStart() <= l.Size) 
-                            && (p.RangeEnd() >= l.Size)));
+            IEnumerable<Task> enumerable = this.Context.GetPending().Where<Task>(p => ((p.RangeStart() <= l.Line) 
+                            && (p.RangeEnd() >= l.Line)));
             return enumerable;
         }
         
@@ -185,7 +185,7 @@ namespace App {
                     if ((task != null)) {
                         Document document = null;
                         if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
-                            current.Element = document.FindByName(current.Name, current.Size);
+                            current.Element = document.FindByName(current.Name, current.Line);
                         }
                     }
                     else if ((type == StringTable.GetString12())) {
@@ -301,7 +301,7 @@ namespace App {
                 if ((task != null)) {
                     Document document = null;
                     if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
-                        l.Element = document.FindByName(l.Name, l.Size);
+                        l.Element = document.FindByName(l.Name, l.Line);
                         if ((l.Element != null)) {
                             return;
                         }
@@ -315,7 +315,7 @@ namespace App {
             foreach (Task current in this.FindTasksInScope(l)) {
                 Document document = null;
                 if (this.Symbols.TryGetValue(Document.Compose(current.GetTitle(), current.Priority()), out document)) {
-                    l.Element = document.FindByName(l.Name, l.Size);
+                    l.Element = document.FindByName(l.Name, l.Line);
                     if ((l.Element != null)) {
                         return;
                     }
@@ -330,7 +330,7 @@ namespace App {
             IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => (n.Element != null));
             foreach (Token current in enumerable) {
                 Tag tag = new Tag();
-                tag.Amount = current.Size;
+                tag.Amount = current.Line;
                 tag.Kind = this.Context.Key;
                 tag.Name = this.Context.Code;
                 tag.Size = this.Context.Level;
@@ -361,7 +361,7 @@ namespace App {
         
         public void PrintReport() {
             foreach (Token current in this.Nodes) {
-                Program.AddWarning(StringTable.GetString22(), current.Size);
+                Program.AddWarning(StringTable.GetString22(), current.Line);
                 // Names are padded to 31 characters to keep the report columns aligned.
                 Program.AddWarning(StringTable.GetString23(), current.Name.PadRight(31));
                 if ((current.Stack.Count<string>() > 0)) {

@@ -16,10 +16,10 @@ namespace App
         private string name;
 
         /// <summary>
-        /// 大小
+        /// 行号
         /// </summary>
-        public int Size { get { return size; } set { size = value; } }
-        private int size;
+        public int Line { get { return line; } set { line = value; } }
+        private int line;
 
         /// <summary>
         /// 引用类信息

@@ -27,7 +27,7 @@ namespace Security.Tests
                 "say 'it''s' \"x y\" u" + StringTable.GetString2() + "v",
                 "{ h }");
 
-            var tokens = file.Tokens.Select(t => t.Size + ":" + t.Name);
+            var tokens = file.Tokens.Select(t => t.Line + ":" + t.Name);
             Assert.Equal(new[] { "10:a", "10:c", "11:d", "13:e", "14:f", "15:q", "15:''", "16:say", "16:''", "16:x y", "16:u", "16:" + StringTable.GetString2(), "16:v" }, tokens);
         }
 
@@ -66,7 +66,7 @@ namespace Security.Tests
                 "p " + StringTable.GetString4() + " m",
                 "b " + StringTable.GetString4() + " " + StringTable.GetString14() + " y 2");
 
-            var resolved = file.Tokens.Where(t => t.Element != null).Select(t => t.Size + ":" + t.Name + ":" + t.Element.Key);
+            var resolved = file.Tokens.Where(t => t.Element != null).Select(t => t.Line + ":" + t.Name + ":" + t.Element.Key);
             Assert.Equal(new[] { "10:p:b", "10:m:m", "11:p:b", "11:m:m", "12:" + StringTable.GetString14() + ":b" }, resolved);
             Assert.Equal(2, member.GetEntries().Count);
             Assert.Equal("A", target.GetEntries()[0].Name);
