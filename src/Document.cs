@@ -116,7 +116,7 @@ namespace App
             {
                 foreach (var tag in element.GetEntries())
                 {
-                    Program.AddWarning("{0}: used by {1} {2} {3}, line {4}", element.Key, tag.Name, tag.Size, tag.Kind, tag.Amount);
+                    Program.AddWarning("{0}: used by {1} {2} {3}, line {4}", element.Key, tag.UnitCode, tag.UnitLevel, tag.UnitKey, tag.Line);
                 }
             }
         }

@@ -324,16 +324,16 @@ namespace App {
         }
         
         /// <summary>
-        /// Runs last, so each Tag records the final resolution. Amount is the token's line.
+        /// Runs last, so each Tag records the final resolution.
         /// </summary>
         public void Export() {
             IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => (n.Element != null));
             foreach (Token current in enumerable) {
                 Tag tag = new Tag();
-                tag.Amount = current.Line;
-                tag.Kind = this.Context.Key;
-                tag.Name = this.Context.Code;
-                tag.Size = this.Context.Level;
+                tag.Line = current.Line;
+                tag.UnitKey = this.Context.Key;
+                tag.UnitCode = this.Context.Code;
+                tag.UnitLevel = this.Context.Level;
                 current.Element.AddEntry(tag);
             }
         }

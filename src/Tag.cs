@@ -8,21 +8,21 @@ namespace App
         /// <summary>
         /// 引用行
         /// </summary>
-        public int Amount;
+        public int Line;
 
         /// <summary>
         /// 引用类名称
         /// </summary>
-        public string Kind;
+        public string UnitKey;
 
         /// <summary>
         /// 引用类代码
         /// </summary>
-        public string Name;
+        public string UnitCode;
 
         /// <summary>
         /// 引用类级别
         /// </summary>
-        public int Size;
+        public int UnitLevel;
     }
 }

@@ -69,7 +69,7 @@ namespace Security.Tests
             var resolved = file.Tokens.Where(t => t.Element != null).Select(t => t.Line + ":" + t.Name + ":" + t.Element.Key);
             Assert.Equal(new[] { "10:p:b", "10:m:m", "11:p:b", "11:m:m", "12:" + StringTable.GetString14() + ":b" }, resolved);
             Assert.Equal(2, member.GetEntries().Count);
-            Assert.Equal("A", target.GetEntries()[0].Name);
+            Assert.Equal("A", target.GetEntries()[0].UnitCode);
         }
 
         [Fact]
