@@ -36,7 +36,7 @@ namespace App
             // The unit's own lines, the same span that ScriptReader reads, keep their listing
             // indexes as line numbers.
             var file = new SourceFile();
-            for (int index = currentSection.Weight; index < currentSection.Rank; index++)
+            for (int index = currentSection.Line; index < currentSection.EndLine; index++)
             {
                 file.Lines.Add(pendingNames[index]);
                 file.LineNumbers.Add(index);

@@ -21,7 +21,7 @@ namespace App
         /// <summary>
         /// 结束行
         /// </summary>
-        public int Rank;
+        public int EndLine;
 
         /// <summary>
         /// 函数表
@@ -82,8 +82,8 @@ namespace App
             foreach (var task in tasks.Concat(pending).Where(t => t.RangeStart() == 0 && t.RangeEnd() == 0))
             {
                 var item = task.GetItem();
-                task.SetRangeStart(item != null ? item.Weight : Weight);
-                task.SetRangeEnd(item != null ? item.Number : Rank);
+                task.SetRangeStart(item != null ? item.Line : Line);
+                task.SetRangeEnd(item != null ? item.EndLine : EndLine);
             }
         }
 

@@ -15,7 +15,7 @@ namespace App
         /// <summary>
         /// 声明行
         /// </summary>
-        public int Weight;
+        public int Line;
 
         /// <summary>
         /// 引用记录

@@ -8,6 +8,6 @@ namespace App
         /// <summary>
         /// 结束行
         /// </summary>
-        public int Number;
+        public int EndLine;
     }
 }

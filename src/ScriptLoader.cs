@@ -82,7 +82,7 @@ namespace App
             // reached go to Settings.Fill, and the second pass below still runs.
             try
             { 
-                // All units must be read first, since each reader needs its Weight and Rank and
+                // All units must be read first, since each reader needs its Line and EndLine and
                 // the complete UnitsByName.
                 lines.ForEach(ReadLine);
 
@@ -167,7 +167,7 @@ namespace App
             // it.
             unit.Key = line.Substring((Resources.StringTable.GetString78() + unit.Code + Resources.StringTable.GetString79() + unit.Level + Resources.StringTable.GetString79()).Length);
 
-            unit.Weight = lineIndex;
+            unit.Line = lineIndex;
 
             return unit;
         }
@@ -190,7 +190,7 @@ namespace App
             if (line.StartsWith(Resources.StringTable.GetString80()))
             {
                 // A closing line with no open unit throws NullReferenceException.
-                currentUnit.Rank = lineIndex;
+                currentUnit.EndLine = lineIndex;
                 currentUnit = null;
             }
         }
@@ -201,7 +201,7 @@ namespace App
         private void ReadLine(string line)
         {
             // Trailing whitespace is dropped before parsing, but lineIndex counts every line,
-            // blanks included, so Weight and Rank index straight into lines.
+            // blanks included, so Line and EndLine index straight into lines.
             ParseLine(line.TrimEnd());
             lineIndex++;
         }

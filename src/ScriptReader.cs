@@ -98,10 +98,10 @@ namespace App
         {
             CurrentUnit().Plan();
 
-            // Reads the unit from its opening line (Weight) up to, but not including, its closing
-            // line (Rank). For Weight 10 and Rank 14, lines 10 to 13 are read. Plan runs before
+            // Reads the unit from its opening line (Line) up to, but not including, its closing
+            // line (EndLine). For Line 10 and EndLine 14, lines 10 to 13 are read. Plan runs before
             // the first line and Finish after the last.
-            for (lineIndex = CurrentUnit().Weight; lineIndex < CurrentUnit().Rank; lineIndex++)
+            for (lineIndex = CurrentUnit().Line; lineIndex < CurrentUnit().EndLine; lineIndex++)
             {
                 ProcessLine(Lines()[lineIndex]);
             }
@@ -178,7 +178,7 @@ namespace App
                 group.Id = int.Parse(head[1].Trim());
                 group.Key = parts[3].Trim();
 
-                group.Weight = lineIndex;
+                group.Line = lineIndex;
                 CurrentUnit().Groups.Add(group);
             }
         }
@@ -203,7 +203,7 @@ namespace App
 
             var item = new Item();
             item.Key = name;
-            item.Weight = lineIndex;
+            item.Line = lineIndex;
 
             return item;
         }
@@ -261,7 +261,7 @@ namespace App
                     task.SetDocument(CurrentUnit());
                     task.SetItem(currentItem);
 
-                    task.Weight = lineIndex;
+                    task.Line = lineIndex;
                     task.SetRangeStart(0);
                     task.SetRangeEnd(0);
                     task.SetTitle(title);
@@ -324,7 +324,7 @@ namespace App
             task.SetDocument(CurrentUnit());
             task.SetItem(currentItem);
 
-            task.Weight = lineIndex;
+            task.Line = lineIndex;
             // RangeStart and RangeEnd take the range that InitBlockBounds set for this block.
             task.SetRangeStart(rangeStart);
             task.SetRangeEnd(rangeEnd);
@@ -389,7 +389,7 @@ namespace App
                     // text.
                     var priority = int.Parse(line.Replace(Resources.StringTable.GetString167(), Resources.StringTable.GetString29()).Replace(';', ' '));
                     var task = new Task();
-                    task.Weight = lineIndex;
+                    task.Line = lineIndex;
                     task.Key = Resources.StringTable.GetString168();
                     task.SetDocument(CurrentUnit());
                     task.SetTitle(Resources.StringTable.GetString169());
@@ -404,7 +404,7 @@ namespace App
                 var priority = int.Parse(line.Replace(Resources.StringTable.GetString170(), Resources.StringTable.GetString29()).Replace(';', ' '));
                 FindLoopRange();
                 var task = new Task();
-                task.Weight = lineIndex;
+                task.Line = lineIndex;
                 task.SetRangeStart(rangeStart);
                 task.SetRangeEnd(rangeEnd);
                 task.Key = Resources.StringTable.GetString13();
@@ -503,7 +503,7 @@ namespace App
                 var priority = int.Parse(line.Replace(Resources.StringTable.GetString172(), Resources.StringTable.GetString29()).Replace(';', ' ').Replace('}', ' '));
                 FindAssignRange();
                 var task = new Task();
-                task.Weight = lineIndex;
+                task.Line = lineIndex;
                 task.SetRangeStart(rangeStart);
                 task.SetRangeEnd(rangeEnd);
                 task.Key = line.Replace(Resources.StringTable.GetString175(), Resources.StringTable.GetString29()).Replace(';', ' ').Trim();
@@ -530,7 +530,7 @@ namespace App
                 if (value.Length > 0)
                 {
                     var assignTask = new Task();
-                    assignTask.Weight = lineIndex;
+                    assignTask.Line = lineIndex;
                     assignTask.SetRangeStart(0);
                     assignTask.SetRangeEnd(0);
                     assignTask.Key = value;
@@ -586,7 +586,7 @@ namespace App
                     if (CurrentUnit().GetPending().Where(pending => pending.Key == name).Count() == 0)
                     {
                         var task = new Task();
-                        task.Weight = lineIndex;
+                        task.Line = lineIndex;
                         task.SetRangeStart(0);
                         task.SetRangeEnd(0);
                         task.Key = name;
@@ -646,7 +646,7 @@ namespace App
         {
             var task = new Task();
             task.SetDocument(CurrentUnit());
-            task.Weight = lineIndex;
+            task.Line = lineIndex;
             task.SetRangeStart(0);
             task.SetRangeEnd(0);
             task.SetTitle(title);
@@ -797,8 +797,8 @@ namespace App
 
             if (currentItem != null && line.StartsWith(Resources.StringTable.GetString193()))
             {
-                // The item ends at this closing line, which becomes its Number.
-                currentItem.Number = lineIndex;
+                // The item ends at this closing line, which becomes its EndLine.
+                currentItem.EndLine = lineIndex;
                 currentItem = null;
             }
 

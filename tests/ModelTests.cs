@@ -19,8 +19,8 @@ namespace Security.Tests
         [Fact]
         public void FinishGivesRangesAndFindByNameHonoursThem()
         {
-            var unit = new Document { Weight = 10, Rank = 30 };
-            var routine = new Item { Key = "r", Weight = 12, Number = 15 };
+            var unit = new Document { Line = 10, EndLine = 30 };
+            var routine = new Item { Key = "r", Line = 12, EndLine = 15 };
             unit.Items.Add(routine);
             var member = new Group();
             ((Element)member).Key = "m";
