@@ -56,9 +56,9 @@ namespace App
         /// </summary>
         public string Label() { return Compose(Code, Level); }
 
-        public static string Compose(string title, int number)
+        public static string Compose(string code, int level)
         {
-            return title + "#" + number;
+            return code + "#" + level;
         }
 
         /// <summary>

@@ -236,23 +236,23 @@ namespace App
                     var name = parts[index - 1].Split('@')[0];
                     if (index + 1 >= parts.Count()) { return; }
 
-                    var title = parts[index + 1];
-                    if (title == Resources.StringTable.GetString157())
+                    var code = parts[index + 1];
+                    if (code == Resources.StringTable.GetString157())
                     {
                         // The optional token is stepped over. For tokens n, M, K, t, 5, with M the
-                        // marker and K the optional token, the title is t and the priority 5.
+                        // marker and K the optional token, the code is t and the level 5.
                         index++;
                         if (index + 1 >= parts.Count()) { return; }
 
-                        title = parts[index + 1];
+                        code = parts[index + 1];
                     }
 
-                    var priority = 0;
+                    var level = 0;
                     if (index + 2 < parts.Count())
                     {
-                        // A missing or non-numeric priority leaves 0, since TryParse writes 0 on
+                        // A missing or non-numeric level leaves 0, since TryParse writes 0 on
                         // failure.
-                        int.TryParse(parts[index + 2], out priority);
+                        int.TryParse(parts[index + 2], out level);
                     }
 
                     // RangeStart and RangeEnd carry a line range in other tasks. There is none here,
@@ -264,9 +264,9 @@ namespace App
                     task.Line = lineIndex;
                     task.SetRangeStart(0);
                     task.SetRangeEnd(0);
-                    task.SetTitle(title);
+                    task.SetUnitCode(code);
                     task.Key = name;
-                    task.SetPriority(priority);
+                    task.SetUnitLevel(level);
 
                     CurrentUnit().GetTasks().Add(task);
                 }
@@ -331,22 +331,22 @@ namespace App
 
             var parts = Split(line);
 
-            string priorityText;
-            // Needs at least three tokens. The optional token moves title and priority one place
-            // right. Priority is 0 when absent or not a number.
+            string levelText;
+            // Needs at least three tokens. The optional token moves code and level one place
+            // right. Level is 0 when absent or not a number.
             if (parts[2] == Resources.StringTable.GetString157())
             {
-                task.SetTitle(parts[3].TrimEnd(';'));
-                priorityText = parts.Length > 4 ? parts[4].TrimEnd(';') : string.Empty;
+                task.SetUnitCode(parts[3].TrimEnd(';'));
+                levelText = parts.Length > 4 ? parts[4].TrimEnd(';') : string.Empty;
             }
             else
             {
-                task.SetTitle(parts[2].TrimEnd(';'));
-                priorityText = parts.Length > 3 ? parts[3].TrimEnd(';') : string.Empty;
+                task.SetUnitCode(parts[2].TrimEnd(';'));
+                levelText = parts.Length > 3 ? parts[3].TrimEnd(';') : string.Empty;
             }
 
-            var priority = 0; int.TryParse(priorityText, out priority);
-            task.SetPriority(priority);
+            var level = 0; int.TryParse(levelText, out level);
+            task.SetUnitLevel(level);
 
             parts = parts[0].Split('@');
             task.Key = parts[0];
@@ -387,13 +387,13 @@ namespace App
                 {
                     // int.Parse accepts the spaces left around the number but throws on any other
                     // text.
-                    var priority = int.Parse(line.Replace(Resources.StringTable.GetString167(), Resources.StringTable.GetString29()).Replace(';', ' '));
+                    var level = int.Parse(line.Replace(Resources.StringTable.GetString167(), Resources.StringTable.GetString29()).Replace(';', ' '));
                     var task = new Task();
                     task.Line = lineIndex;
                     task.Key = Resources.StringTable.GetString168();
                     task.SetDocument(CurrentUnit());
-                    task.SetTitle(Resources.StringTable.GetString169());
-                    task.SetPriority(priority);
+                    task.SetUnitCode(Resources.StringTable.GetString169());
+                    task.SetUnitLevel(level);
 
                     CurrentUnit().GetPending().Add(task);
                 }
@@ -401,7 +401,7 @@ namespace App
 
             if (line.StartsWith(Resources.StringTable.GetString170()) && CurrentUnit().Code == Resources.StringTable.GetString171())
             {
-                var priority = int.Parse(line.Replace(Resources.StringTable.GetString170(), Resources.StringTable.GetString29()).Replace(';', ' '));
+                var level = int.Parse(line.Replace(Resources.StringTable.GetString170(), Resources.StringTable.GetString29()).Replace(';', ' '));
                 FindLoopRange();
                 var task = new Task();
                 task.Line = lineIndex;
@@ -409,8 +409,8 @@ namespace App
                 task.SetRangeEnd(rangeEnd);
                 task.Key = Resources.StringTable.GetString13();
                 task.SetDocument(CurrentUnit());
-                task.SetTitle(Resources.StringTable.GetString169());
-                task.SetPriority(priority);
+                task.SetUnitCode(Resources.StringTable.GetString169());
+                task.SetUnitLevel(level);
 
                 CurrentUnit().GetPending().Add(task);
             }
@@ -500,7 +500,7 @@ namespace App
         {
             if (line.StartsWith(Resources.StringTable.GetString175()) && CurrentUnit().Code == Resources.StringTable.GetString176())
             {
-                var priority = int.Parse(line.Replace(Resources.StringTable.GetString172(), Resources.StringTable.GetString29()).Replace(';', ' ').Replace('}', ' '));
+                var level = int.Parse(line.Replace(Resources.StringTable.GetString172(), Resources.StringTable.GetString29()).Replace(';', ' ').Replace('}', ' '));
                 FindAssignRange();
                 var task = new Task();
                 task.Line = lineIndex;
@@ -508,8 +508,8 @@ namespace App
                 task.SetRangeEnd(rangeEnd);
                 task.Key = line.Replace(Resources.StringTable.GetString175(), Resources.StringTable.GetString29()).Replace(';', ' ').Trim();
                 task.SetDocument(CurrentUnit());
-                task.SetTitle(Resources.StringTable.GetString169());
-                task.SetPriority(priority);
+                task.SetUnitCode(Resources.StringTable.GetString169());
+                task.SetUnitLevel(level);
 
                 CurrentUnit().GetPending().Add(task);
 
@@ -519,7 +519,7 @@ namespace App
                 if (value.Length == 0)
                 {
                     Document unit;
-                    if (UnitsByName().TryGetValue(Document.Compose(Resources.StringTable.GetString169(), priority), out unit))
+                    if (UnitsByName().TryGetValue(Document.Compose(Resources.StringTable.GetString169(), level), out unit))
                     {
                         value = unit.Key;
                     }
@@ -535,8 +535,8 @@ namespace App
                     assignTask.SetRangeEnd(0);
                     assignTask.Key = value;
                     assignTask.SetDocument(CurrentUnit());
-                    assignTask.SetTitle(Resources.StringTable.GetString169());
-                    assignTask.SetPriority(priority);
+                    assignTask.SetUnitCode(Resources.StringTable.GetString169());
+                    assignTask.SetUnitLevel(level);
 
                     CurrentUnit().GetTasks().Add(assignTask);
                 }
@@ -591,8 +591,8 @@ namespace App
                         task.SetRangeEnd(0);
                         task.Key = name;
                         task.SetDocument(CurrentUnit());
-                        task.SetTitle(Resources.StringTable.GetString169());
-                        task.SetPriority(FindLocalIndex());
+                        task.SetUnitCode(Resources.StringTable.GetString169());
+                        task.SetUnitLevel(FindLocalIndex());
 
                         CurrentUnit().GetPending().Add(task);
                     }
@@ -642,16 +642,16 @@ namespace App
         /// <summary>
         /// 增加说明注释行
         /// </summary>
-        private void AddComment(string title)
+        private void AddComment(string code)
         {
             var task = new Task();
             task.SetDocument(CurrentUnit());
             task.Line = lineIndex;
             task.SetRangeStart(0);
             task.SetRangeEnd(0);
-            task.SetTitle(title);
+            task.SetUnitCode(code);
             task.Key = tempName;
-            task.SetPriority(tempValue);
+            task.SetUnitLevel(tempValue);
 
             // Uses the name and value gathered by ParseWindow or ParseProp. The task goes to the
             // done list, not the pending one.
@@ -699,7 +699,7 @@ namespace App
         /// </summary>
         private void ParseProp(string line)
         {
-            // Same accumulation as ParseWindow, with a different value marker and title.
+            // Same accumulation as ParseWindow, with a different value marker and code.
             int nameIndex = line.IndexOf(Resources.StringTable.GetString186());
             if (nameIndex > 0)
             {

@@ -154,7 +154,7 @@ namespace App {
                     Document document = null;
                     // The Document registered for the task is preferred. Without one, the Task
                     // itself becomes the Element.
-                    if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
+                    if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
                         current.Element = document;
                     }
                     else {
@@ -184,7 +184,7 @@ namespace App {
                     // has no Document for it, Element stays unset.
                     if ((task != null)) {
                         Document document = null;
-                        if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
+                        if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
                             current.Element = document.FindByName(current.Name, current.Line);
                         }
                     }
@@ -218,7 +218,7 @@ namespace App {
             Task task = enumerable.FirstOrDefault<Task>();
             if ((task != null)) {
                 Document document = null;
-                if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
+                if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
                     string itemName = l.Child.Child.Name;
                     IEnumerable<Item> items = document.Items.Where<Item>(p => (p.Key == itemName));
                     if ((items.Count<Item>() > 0)) {
@@ -244,18 +244,18 @@ namespace App {
         }
         
         private void ResolveByNumber(Token l) {
-            string title = string.Empty;
+            string code = string.Empty;
             Task task = this.FindTask(l, l.Parent.Parent.Name);
             int number = -1;
             if ((task != null)) {
-                title = task.GetTitle();
-                number = task.Priority();
+                code = task.GetUnitCode();
+                number = task.UnitLevel();
             }
             else {
                 // When no task matches, the number comes from the integer two tokens ahead, with
                 // zero ignored. If the third token ahead is GetString20, it comes instead from the
                 // alias keyed by the capitalized name plus the fifth token ahead.
-                title = this.Capitalize(l.Parent.Parent.Name);
+                code = this.Capitalize(l.Parent.Parent.Name);
                 if ((l.Child.Child.Child.Name != StringTable.GetString20())) {
                     int parsed = 0;
                     if ((int.TryParse(l.Child.Child.Name, out parsed) 
@@ -266,7 +266,7 @@ namespace App {
                 else {
                     string suffix = l.Child.Child.Child.Child.Child.Name;
                     Document alias = null;
-                    if (this.Aliases.TryGetValue((title + suffix), out alias)) {
+                    if (this.Aliases.TryGetValue((code + suffix), out alias)) {
                         number = alias.Level;
                     }
                 }
@@ -274,7 +274,7 @@ namespace App {
             // Only a positive number is looked up. -1 means nothing was found.
             if ((number > 0)) {
                 Document document = null;
-                if (this.Symbols.TryGetValue(Document.Compose(title, number), out document)) {
+                if (this.Symbols.TryGetValue(Document.Compose(code, number), out document)) {
                     l.Element = document;
                 }
             }
@@ -300,7 +300,7 @@ namespace App {
                 Task task = this.FindTask(l, current);
                 if ((task != null)) {
                     Document document = null;
-                    if (this.Symbols.TryGetValue(Document.Compose(task.GetTitle(), task.Priority()), out document)) {
+                    if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
                         l.Element = document.FindByName(l.Name, l.Line);
                         if ((l.Element != null)) {
                             return;
@@ -314,7 +314,7 @@ namespace App {
         private void ResolveInScope(Token l) {
             foreach (Task current in this.FindTasksInScope(l)) {
                 Document document = null;
-                if (this.Symbols.TryGetValue(Document.Compose(current.GetTitle(), current.Priority()), out document)) {
+                if (this.Symbols.TryGetValue(Document.Compose(current.GetUnitCode(), current.UnitLevel()), out document)) {
                     l.Element = document.FindByName(l.Name, l.Line);
                     if ((l.Element != null)) {
                         return;
@@ -355,7 +355,7 @@ namespace App {
         public void PrintUnresolved() {
             foreach (Task current in this.Context.GetPending()) {
                 // Each line also repeats the total number of pending tasks.
-                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetTitle(), current.RangeStart(), this.Context.GetPending().Count);
+                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetUnitCode(), current.RangeStart(), this.Context.GetPending().Count);
             }
         }
         
@@ -391,7 +391,7 @@ namespace App {
                 if ((current.Element != null)) {
                     Program.AddWarning(StringTable.GetString32(), current.Element.Key, current.Element.GetType().Name);
                     if ((current.Element is Task)) {
-                        Program.AddWarning(StringTable.GetString33(), ((Task)(current.Element)).GetTitle());
+                        Program.AddWarning(StringTable.GetString33(), ((Task)(current.Element)).GetUnitCode());
                     }
                 }
             }

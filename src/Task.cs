@@ -8,16 +8,16 @@ namespace App
         /// <summary>
         /// 类型名称
         /// </summary>
-        public string GetTitle() { return title; }
-        public void SetTitle(string value) { title = value; }
-        private string title;
+        public string GetUnitCode() { return unitCode; }
+        public void SetUnitCode(string value) { unitCode = value; }
+        private string unitCode;
 
         /// <summary>
         /// 类型级别
         /// </summary>
-        public int Priority() { return priority; }
-        public void SetPriority(int value) { priority = value; }
-        private int priority;
+        public int UnitLevel() { return unitLevel; }
+        public void SetUnitLevel(int value) { unitLevel = value; }
+        private int unitLevel;
 
         /// <summary>
         /// 有效范围首行

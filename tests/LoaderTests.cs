@@ -71,7 +71,7 @@ namespace Security.Tests
 
             var loader = new ScriptLoader(lines);
 
-            var tasks = loader.Units()[0].GetTasks().Select(t => string.Join(" ", t.Key, t.GetTitle(), t.Priority(), t.RangeStart(), t.RangeEnd()));
+            var tasks = loader.Units()[0].GetTasks().Select(t => string.Join(" ", t.Key, t.GetUnitCode(), t.UnitLevel(), t.RangeStart(), t.RangeEnd()));
             Assert.Equal(new[] { "x B 2 0 7", "w C 3 4 7" }, tasks);
         }
     }

@@ -55,8 +55,8 @@ namespace Security.Tests
             target.Groups.Add(member);
             var unit = new Document { Code = "A", Level = 1, Key = "a" };
             var declared = new Task { Key = "p" };
-            declared.SetTitle("B");
-            declared.SetPriority(2);
+            declared.SetUnitCode("B");
+            declared.SetUnitLevel(2);
             declared.SetRangeEnd(20);
             unit.GetTasks().Add(declared);
             var defines = new Dictionary<string, Document> { { target.Label(), target } };
