@@ -40,16 +40,16 @@ namespace App
         private List<Task> tasks = new List<Task>();
 
         /// <summary>
-        /// 局部变量表
+        /// 变量表
         /// </summary>
-        public List<Task> GetPending() { return pending; }
-        private List<Task> pending = new List<Task>();
+        public List<Task> GetVariables() { return variables; }
+        private List<Task> variables = new List<Task>();
 
         /// <summary>
         /// 说明表
         /// </summary>
-        public List<Task> GetDone() { return done; }
-        private List<Task> done = new List<Task>();
+        public List<Task> GetDescriptions() { return descriptions; }
+        private List<Task> descriptions = new List<Task>();
 
         /// <summary>
         /// 注册键
@@ -64,13 +64,13 @@ namespace App
         /// <summary>
         /// 读取前清空
         /// </summary>
-        public void Plan()
+        public void Reset()
         {
             Items.Clear();
             Groups.Clear();
             tasks.Clear();
-            pending.Clear();
-            done.Clear();
+            variables.Clear();
+            descriptions.Clear();
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace App
         public void Finish()
         {
             // A name declared without a range holds in its routine, or else in the whole unit.
-            foreach (var task in tasks.Concat(pending).Where(t => t.RangeStart() == 0 && t.RangeEnd() == 0))
+            foreach (var task in tasks.Concat(variables).Where(t => t.RangeStart() == 0 && t.RangeEnd() == 0))
             {
                 var item = task.GetItem();
                 task.SetRangeStart(item != null ? item.Line : Line);

@@ -96,10 +96,10 @@ namespace App
         /// </summary>
         public void Process()
         {
-            CurrentUnit().Plan();
+            CurrentUnit().Reset();
 
             // Reads the unit from its opening line (Line) up to, but not including, its closing
-            // line (EndLine). For Line 10 and EndLine 14, lines 10 to 13 are read. Plan runs before
+            // line (EndLine). For Line 10 and EndLine 14, lines 10 to 13 are read. Reset runs before
             // the first line and Finish after the last.
             for (lineIndex = CurrentUnit().Line; lineIndex < CurrentUnit().EndLine; lineIndex++)
             {
@@ -379,7 +379,7 @@ namespace App
         /// </summary>
         private void ParseLoop(string line)
         {
-            // This form only queues a pending task without a range, and only for the two listed
+            // This form only queues a variable without a range, and only for the two listed
             // codes. The second form below records the enclosing loop range.
             if (line.StartsWith(Resources.StringTable.GetString164()))
             {
@@ -395,7 +395,7 @@ namespace App
                     task.SetUnitCode(Resources.StringTable.GetString169());
                     task.SetUnitLevel(level);
 
-                    CurrentUnit().GetPending().Add(task);
+                    CurrentUnit().GetVariables().Add(task);
                 }
             }
 
@@ -412,7 +412,7 @@ namespace App
                 task.SetUnitCode(Resources.StringTable.GetString169());
                 task.SetUnitLevel(level);
 
-                CurrentUnit().GetPending().Add(task);
+                CurrentUnit().GetVariables().Add(task);
             }
         }
         #endregion
@@ -511,7 +511,7 @@ namespace App
                 task.SetUnitCode(Resources.StringTable.GetString169());
                 task.SetUnitLevel(level);
 
-                CurrentUnit().GetPending().Add(task);
+                CurrentUnit().GetVariables().Add(task);
 
                 var value = FindAssignment();
                 // When the enclosing braces give no value, the unit under the composed key
@@ -525,7 +525,7 @@ namespace App
                     }
                 }
 
-                // The pending task above keeps the assignment range. This second task, with range
+                // The variable above keeps the assignment range. This second task, with range
                 // 0, is added only when a value was found.
                 if (value.Length > 0)
                 {
@@ -582,8 +582,8 @@ namespace App
                 {
                     var name = parts[1].Trim();
 
-                    // A name already pending from a local or loop entry is not queued again.
-                    if (CurrentUnit().GetPending().Where(pending => pending.Key == name).Count() == 0)
+                    // A name that a local or loop entry already made a variable is not queued again.
+                    if (CurrentUnit().GetVariables().Where(variable => variable.Key == name).Count() == 0)
                     {
                         var task = new Task();
                         task.Line = lineIndex;
@@ -594,7 +594,7 @@ namespace App
                         task.SetUnitCode(Resources.StringTable.GetString169());
                         task.SetUnitLevel(FindLocalIndex());
 
-                        CurrentUnit().GetPending().Add(task);
+                        CurrentUnit().GetVariables().Add(task);
                     }
                 }
             }
@@ -654,8 +654,8 @@ namespace App
             task.SetUnitLevel(tempValue);
 
             // Uses the name and value gathered by ParseWindow or ParseProp. The task goes to the
-            // done list, not the pending one.
-            CurrentUnit().GetDone().Add(task);
+            // description list, not the variable one.
+            CurrentUnit().GetDescriptions().Add(task);
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace App {
         }
         
         private IEnumerable<Task> FindTasksInScope(Token l) {
-            IEnumerable<Task> enumerable = this.Context.GetPending().Where<Task>(p => ((p.RangeStart() <= l.Line) 
+            IEnumerable<Task> enumerable = this.Context.GetVariables().Where<Task>(p => ((p.RangeStart() <= l.Line) 
                             && (p.RangeEnd() >= l.Line)));
             return enumerable;
         }
@@ -212,9 +212,9 @@ namespace App {
         
         private void ResolveItem(Token l) {
             string name = l.Parent.Parent.Name;
-            // Looks for a completed task keyed by the name two tokens back. The item named two
+            // Looks for a description keyed by the name two tokens back. The item named two
             // tokens ahead is matched, and that token gets the Element, not l.
-            IEnumerable<Task> enumerable = this.Context.GetDone().Where<Task>(p => (p.Key == name));
+            IEnumerable<Task> enumerable = this.Context.GetDescriptions().Where<Task>(p => (p.Key == name));
             Task task = enumerable.FirstOrDefault<Task>();
             if ((task != null)) {
                 Document document = null;
@@ -229,15 +229,15 @@ namespace App {
         }
         
         private void TryResolveItem(Token l) {
-            // Requires at least one completed task and a GetString18 token four positions back.
-            if (((this.Context.GetDone().Count > 0) 
+            // Requires at least one description and a GetString18 token four positions back.
+            if (((this.Context.GetDescriptions().Count > 0) 
                         && (l.Parent.Parent.Parent.Parent.Name == StringTable.GetString18()))) {
                 this.ResolveItem(l);
             }
         }
         
         private void TryResolveItemAlt(Token l) {
-            if (((this.Context.GetDone().Count > 0) 
+            if (((this.Context.GetDescriptions().Count > 0) 
                         && (l.Parent.Parent.Parent.Parent.Name == StringTable.GetString19()))) {
                 this.ResolveItem(l);
             }
@@ -292,7 +292,7 @@ namespace App {
         }
         
         /// <summary>
-        /// The first stack name whose Document finds the token wins. If none does, every pending
+        /// The first stack name whose Document finds the token wins. If none does, every variable
         /// task covering the line is tried.
         /// </summary>
         private void ResolveFromStack(Token l) {
@@ -353,9 +353,9 @@ namespace App {
         }
         
         public void PrintUnresolved() {
-            foreach (Task current in this.Context.GetPending()) {
-                // Each line also repeats the total number of pending tasks.
-                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetUnitCode(), current.RangeStart(), this.Context.GetPending().Count);
+            foreach (Task current in this.Context.GetVariables()) {
+                // Each line also repeats the total number of variables.
+                Program.AddWarning(StringTable.GetString21(), this.Context.Key, current.Key, current.GetUnitCode(), current.RangeStart(), this.Context.GetVariables().Count);
             }
         }
         

@@ -77,7 +77,7 @@ namespace Security.Tests
         {
             Listing.Reset();
             var unit = new Document { Key = "a" };
-            unit.GetPending().Add(new Task { Key = "p" });
+            unit.GetVariables().Add(new Task { Key = "p" });
             var file = Run(unit, new Dictionary<string, Document>(), "a b");
             var builder = new SyntaxBuilder { Nodes = file.Tokens, Symbols = file.Defines, Aliases = file.Macros, Context = unit };
             builder.Run();
