@@ -10,41 +10,41 @@ namespace App
         /// <summary>
         /// 处理中类
         /// </summary>
-        public void CurrentSection(Document value) { currentSection = value; }
-        private Document currentSection;
+        public void CurrentUnit(Document value) { currentUnit = value; }
+        private Document currentUnit;
 
         /// <summary>
         /// 代码文件
         /// </summary>
-        public void PendingNames(List<string> value) { pendingNames = value; }
-        private List<string> pendingNames;
+        public void Lines(List<string> value) { lines = value; }
+        private List<string> lines;
 
         /// <summary>
         /// 类表
         /// </summary>
-        public void Sections(Dictionary<string, Document> value) { sections = value; }
-        private Dictionary<string, Document> sections;
+        public void UnitsByName(Dictionary<string, Document> value) { unitsByName = value; }
+        private Dictionary<string, Document> unitsByName;
 
         /// <summary>
         /// 路径映射表
         /// </summary>
-        public void NamedSections(Dictionary<string, Document> value) { namedSections = value; }
-        private Dictionary<string, Document> namedSections;
+        public void UnitsByPath(Dictionary<string, Document> value) { unitsByPath = value; }
+        private Dictionary<string, Document> unitsByPath;
 
         public void Process()
         {
             // The unit's own lines, the same span that ScriptReader reads, keep their listing
             // indexes as line numbers.
             var file = new SourceFile();
-            for (int index = currentSection.Line; index < currentSection.EndLine; index++)
+            for (int index = currentUnit.Line; index < currentUnit.EndLine; index++)
             {
-                file.Lines.Add(pendingNames[index]);
+                file.Lines.Add(lines[index]);
                 file.LineNumbers.Add(index);
             }
 
-            file.Defines = sections;
-            file.Macros = namedSections;
-            file.Root = currentSection;
+            file.Defines = unitsByName;
+            file.Macros = unitsByPath;
+            file.Root = currentUnit;
             file.Process();
         }
     }

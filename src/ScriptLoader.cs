@@ -106,10 +106,10 @@ namespace App
             foreach (var unit in Units())
             {
                 var reader = new ConfigReader();
-                reader.CurrentSection(unit);
-                reader.PendingNames(lines);
-                reader.Sections(UnitsByName());
-                reader.NamedSections(UnitsByPath());
+                reader.CurrentUnit(unit);
+                reader.Lines(lines);
+                reader.UnitsByName(UnitsByName());
+                reader.UnitsByPath(UnitsByPath());
                 pool.Enqueue(reader);
             }
 
