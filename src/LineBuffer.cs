@@ -17,7 +17,7 @@ namespace App
         /// <summary>
         /// 出错行号
         /// </summary>
-        public int count = 0;
+        public int lineIndex = 0;
 
         /// <summary>
         /// 记录出错位置
@@ -29,7 +29,7 @@ namespace App
             if (!HasItems())
             {
                 items = lines;
-                count = index;
+                lineIndex = index;
             }
         }
     }

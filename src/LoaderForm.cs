@@ -45,7 +45,7 @@ namespace App
                 if (Program.Settings.HasItems())
                 {
                     // The index can lie past the last line when a reader of the first pass failed.
-                    var index = Program.Settings.count;
+                    var index = Program.Settings.lineIndex;
                     var message = "Reading failed at line " + index;
                     Program.Warnings.Add(index < Program.Settings.items.Count ? message + ": " + Program.Settings.items[index] : message);
                 }

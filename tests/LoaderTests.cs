@@ -50,7 +50,7 @@ namespace Security.Tests
             Listing.Reset();
             new ScriptLoader(lines);
             Assert.True(Program.Settings.HasItems());
-            Assert.Equal(failing, Program.Settings.count);
+            Assert.Equal(failing, Program.Settings.lineIndex);
         }
 
         [Fact]
