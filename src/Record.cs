@@ -26,30 +26,30 @@ namespace App {
         
         public int Column;
         
-        public void Serialize(BinaryWriter l) {
-            l.Write(this.Title);
-            l.Write(this.Priority);
-            l.Write(this.Category);
-            l.Write(this.Timestamp);
-            l.Write(this.Size);
-            l.Write(this.IsEnabled);
-            l.Write(this.Line);
-            l.Write(this.Column);
+        public void Serialize(BinaryWriter writer) {
+            writer.Write(this.Title);
+            writer.Write(this.Priority);
+            writer.Write(this.Category);
+            writer.Write(this.Timestamp);
+            writer.Write(this.Size);
+            writer.Write(this.IsEnabled);
+            writer.Write(this.Line);
+            writer.Write(this.Column);
         }
         
         /// <summary>
         /// A change in order or type here must be mirrored in Serialize, or every later field is
         /// misread.
         /// </summary>
-        public void Deserialize(BinaryReader l) {
-            this.Title = l.ReadString();
-            this.Priority = l.ReadInt32();
-            this.Category = l.ReadString();
-            this.Timestamp = l.ReadInt64();
-            this.Size = l.ReadInt32();
-            this.IsEnabled = l.ReadBoolean();
-            this.Line = l.ReadInt32();
-            this.Column = l.ReadInt32();
+        public void Deserialize(BinaryReader reader) {
+            this.Title = reader.ReadString();
+            this.Priority = reader.ReadInt32();
+            this.Category = reader.ReadString();
+            this.Timestamp = reader.ReadInt64();
+            this.Size = reader.ReadInt32();
+            this.IsEnabled = reader.ReadBoolean();
+            this.Line = reader.ReadInt32();
+            this.Column = reader.ReadInt32();
         }
     }
 }

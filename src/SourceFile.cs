@@ -111,13 +111,13 @@ namespace App {
             }
         }
         
-        private void AddToken(string l, int m) {
-            Token n = new Token();
-            n.Name = l;
+        private void AddToken(string name, int line) {
+            Token token = new Token();
+            token.Name = name;
             // FindTask and FindTasksInScope compare the source line number against a task's line
             // range.
-            n.Line = m;
-            this.Tokens.Add(n);
+            token.Line = line;
+            this.Tokens.Add(token);
         }
         
         private void Tokenize() {

@@ -19,12 +19,10 @@ namespace App {
         public Document Context { get; set; }
         
         private void PropagateScopes() {
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => n.IsSimpleKeyword());
-            IEnumerable<Token> enumerable2 = this.Nodes.Where<Token>(n => n.IsTypeKeyword());
             // Each token from two after the keyword takes the scope as its Kind. This stops at an
             // empty name or either stop token, and tokens named GetString5 are passed over without
             // being marked.
-            foreach (Token current in enumerable) {
+            foreach (Token current in this.Nodes.Where<Token>(n => n.IsSimpleKeyword())) {
                 string scope = StringTable.GetString3();
                 if ((current.Parent.Name == StringTable.GetString4())) {
                     scope = current.Parent.Parent.Name;
@@ -41,34 +39,33 @@ namespace App {
             }
             // For a type keyword, only the single token two after it is marked, and only if it is
             // not itself followed by a GetString4 token.
-            foreach (Token current in enumerable2) {
+            foreach (Token current in this.Nodes.Where<Token>(n => n.IsTypeKeyword())) {
                 string scope = StringTable.GetString3();
                 if ((current.Parent.Name == StringTable.GetString4())) {
                     scope = current.Parent.Parent.Name;
                 }
-                Token node2 = current.Child.Child;
-                if (((node2.Name.Length > 0) 
-                            && ((node2.Name != StringTable.GetString6()) 
-                            && (node2.Child.Name != StringTable.GetString4())))) {
-                    node2.Kind = scope;
+                Token node = current.Child.Child;
+                if (((node.Name.Length > 0) 
+                            && ((node.Name != StringTable.GetString6()) 
+                            && (node.Child.Name != StringTable.GetString4())))) {
+                    node.Kind = scope;
                 }
             }
         }
         
         private void CollectArguments() {
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => (n.Name == StringTable.GetString69()));
-            foreach (Token current in enumerable) {
+            foreach (Token current in this.Nodes.Where<Token>(n => (n.Name == StringTable.GetString69()))) {
                 if ((current.Child.Child.Name == StringTable.GetString8())) {
                     string name = current.Child.Name;
                     List<Token> list = new List<Token>();
                     Token node = current.Child.Child.Child;
-                    bool flag = true;
+                    bool collecting = true;
                     int depth = 0;
                     // A group starting with GetString9 is collected up to and including its
                     // balancing GetString11. Otherwise collection runs at depth 0 until a
                     // GetString7 or GetString11 token, or an empty name.
                     if ((node.Name == StringTable.GetString9())) {
-                        while (flag) {
+                        while (collecting) {
                             if (((node.Name == StringTable.GetString9()) 
                                         || (node.Name == StringTable.GetString10()))) {
                                 depth++;
@@ -78,12 +75,12 @@ namespace App {
                             }
                             list.Add(node);
                             node = node.Child;
-                            flag = ((depth > 0) 
+                            collecting = ((depth > 0) 
                                         && (0 < node.Name.Length));
                         }
                     }
                     else {
-                        while (flag) {
+                        while (collecting) {
                             if (((node.Name == StringTable.GetString9()) 
                                         || (node.Name == StringTable.GetString10()))) {
                                 depth++;
@@ -93,7 +90,7 @@ namespace App {
                             }
                             list.Add(node);
                             node = node.Child;
-                            flag = (((depth > 0) 
+                            collecting = (((depth > 0) 
                                         && (0 < node.Name.Length)) 
                                         || (((depth == 0) 
                                         && (0 < node.Name.Length)) 
@@ -111,8 +108,7 @@ namespace App {
         private void ApplyDirectives() {
             // Text is set to the name two tokens back. ResolveTyped uses it as the type when Kind
             // is empty.
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => (n.Parent.Name == StringTable.GetString4()));
-            foreach (Token current in enumerable) {
+            foreach (Token current in this.Nodes.Where<Token>(n => (n.Parent.Name == StringTable.GetString4()))) {
                 current.Text = current.Parent.Parent.Name;
             }
         }
@@ -122,29 +118,26 @@ namespace App {
         /// or Text are left out here.
         /// </summary>
         private void CollectUnresolved() {
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => ((((n.IsPrimitive() == false) 
+            this.unresolved = this.Nodes.Where<Token>(n => ((((n.IsPrimitive() == false) 
                             && (n.IsNumeric() == false)) 
                             && (n.IsQualified() == false)) 
                             && (n.Kind.Length == 0)) 
-                            && (n.Text.Length == 0));
-            this.unresolved = enumerable.ToList<Token>();
+                            && (n.Text.Length == 0)).ToList<Token>();
         }
         
         /// <summary>
         /// Matches by key and by line range, inclusive at both ends. A task with RangeStart() 10 and
         /// RangeEnd() 20 matches tokens on lines 10 through 20. Returns null when nothing matches.
         /// </summary>
-        private Task FindTask(Token l, string m) {
-            IEnumerable<Task> enumerable = this.Context.GetTasks().Where<Task>(p => ((p.Key == m) 
-                            && (p.RangeStart() <= l.Line) 
-                            && (p.RangeEnd() >= l.Line)));
-            return enumerable.FirstOrDefault<Task>();
+        private Task FindTask(Token token, string key) {
+            return this.Context.GetTasks().Where<Task>(p => ((p.Key == key) 
+                            && (p.RangeStart() <= token.Line) 
+                            && (p.RangeEnd() >= token.Line))).FirstOrDefault<Task>();
         }
         
-        private IEnumerable<Task> FindTasksInScope(Token l) {
-            IEnumerable<Task> enumerable = this.Context.GetVariables().Where<Task>(p => ((p.RangeStart() <= l.Line) 
-                            && (p.RangeEnd() >= l.Line)));
-            return enumerable;
+        private IEnumerable<Task> FindTasksInScope(Token token) {
+            return this.Context.GetVariables().Where<Task>(p => ((p.RangeStart() <= token.Line) 
+                            && (p.RangeEnd() >= token.Line)));
         }
         
         private void ResolveUnresolved() {
@@ -168,9 +161,8 @@ namespace App {
         }
         
         private void ResolveTyped() {
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => ((n.Kind.Length > 0) 
-                            || (n.Text.Length > 0)));
-            foreach (Token current in enumerable) {
+            foreach (Token current in this.Nodes.Where<Token>(n => ((n.Kind.Length > 0) 
+                            || (n.Text.Length > 0)))) {
                 string type = ((current.Kind.Length > 0) 
                             ? current.Kind : current.Text);
                 // GetString3 is the default scope set by PropagateScopes and has no named task, so
@@ -210,42 +202,41 @@ namespace App {
             }
         }
         
-        private void ResolveItem(Token l) {
-            string name = l.Parent.Parent.Name;
+        private void ResolveItem(Token token) {
+            string name = token.Parent.Parent.Name;
             // Looks for a description keyed by the name two tokens back. The item named two
-            // tokens ahead is matched, and that token gets the Element, not l.
-            IEnumerable<Task> enumerable = this.Context.GetDescriptions().Where<Task>(p => (p.Key == name));
-            Task task = enumerable.FirstOrDefault<Task>();
+            // tokens ahead is matched, and that token gets the Element, not the given one.
+            Task task = this.Context.GetDescriptions().Where<Task>(p => (p.Key == name)).FirstOrDefault<Task>();
             if ((task != null)) {
                 Document document = null;
                 if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
-                    string itemName = l.Child.Child.Name;
+                    string itemName = token.Child.Child.Name;
                     IEnumerable<Item> items = document.Items.Where<Item>(p => (p.Key == itemName));
                     if ((items.Count<Item>() > 0)) {
-                        l.Child.Child.Element = items.First<Item>();
+                        token.Child.Child.Element = items.First<Item>();
                     }
                 }
             }
         }
         
-        private void TryResolveItem(Token l) {
+        private void TryResolveItem(Token token) {
             // Requires at least one description and a GetString18 token four positions back.
             if (((this.Context.GetDescriptions().Count > 0) 
-                        && (l.Parent.Parent.Parent.Parent.Name == StringTable.GetString18()))) {
-                this.ResolveItem(l);
+                        && (token.Parent.Parent.Parent.Parent.Name == StringTable.GetString18()))) {
+                this.ResolveItem(token);
             }
         }
         
-        private void TryResolveItemAlt(Token l) {
+        private void TryResolveItemAlt(Token token) {
             if (((this.Context.GetDescriptions().Count > 0) 
-                        && (l.Parent.Parent.Parent.Parent.Name == StringTable.GetString19()))) {
-                this.ResolveItem(l);
+                        && (token.Parent.Parent.Parent.Parent.Name == StringTable.GetString19()))) {
+                this.ResolveItem(token);
             }
         }
         
-        private void ResolveByNumber(Token l) {
+        private void ResolveByNumber(Token token) {
             string code = string.Empty;
-            Task task = this.FindTask(l, l.Parent.Parent.Name);
+            Task task = this.FindTask(token, token.Parent.Parent.Name);
             int number = -1;
             if ((task != null)) {
                 code = task.GetUnitCode();
@@ -255,16 +246,16 @@ namespace App {
                 // When no task matches, the number comes from the integer two tokens ahead, with
                 // zero ignored. If the third token ahead is GetString20, it comes instead from the
                 // alias keyed by the capitalized name plus the fifth token ahead.
-                code = this.Capitalize(l.Parent.Parent.Name);
-                if ((l.Child.Child.Child.Name != StringTable.GetString20())) {
+                code = this.Capitalize(token.Parent.Parent.Name);
+                if ((token.Child.Child.Child.Name != StringTable.GetString20())) {
                     int parsed = 0;
-                    if ((int.TryParse(l.Child.Child.Name, out parsed) 
+                    if ((int.TryParse(token.Child.Child.Name, out parsed) 
                                 && (parsed != 0))) {
                         number = parsed;
                     }
                 }
                 else {
-                    string suffix = l.Child.Child.Child.Child.Child.Name;
+                    string suffix = token.Child.Child.Child.Child.Child.Name;
                     Document alias = null;
                     if (this.Aliases.TryGetValue((code + suffix), out alias)) {
                         number = alias.Level;
@@ -275,7 +266,7 @@ namespace App {
             if ((number > 0)) {
                 Document document = null;
                 if (this.Symbols.TryGetValue(Document.Compose(code, number), out document)) {
-                    l.Element = document;
+                    token.Element = document;
                 }
             }
         }
@@ -295,28 +286,28 @@ namespace App {
         /// The first stack name whose Document finds the token wins. If none does, every variable
         /// task covering the line is tried.
         /// </summary>
-        private void ResolveFromStack(Token l) {
-            foreach (string current in l.Stack) {
-                Task task = this.FindTask(l, current);
+        private void ResolveFromStack(Token token) {
+            foreach (string current in token.Stack) {
+                Task task = this.FindTask(token, current);
                 if ((task != null)) {
                     Document document = null;
                     if (this.Symbols.TryGetValue(Document.Compose(task.GetUnitCode(), task.UnitLevel()), out document)) {
-                        l.Element = document.FindByName(l.Name, l.Line);
-                        if ((l.Element != null)) {
+                        token.Element = document.FindByName(token.Name, token.Line);
+                        if ((token.Element != null)) {
                             return;
                         }
                     }
                 }
             }
-            this.ResolveInScope(l);
+            this.ResolveInScope(token);
         }
         
-        private void ResolveInScope(Token l) {
-            foreach (Task current in this.FindTasksInScope(l)) {
+        private void ResolveInScope(Token token) {
+            foreach (Task current in this.FindTasksInScope(token)) {
                 Document document = null;
                 if (this.Symbols.TryGetValue(Document.Compose(current.GetUnitCode(), current.UnitLevel()), out document)) {
-                    l.Element = document.FindByName(l.Name, l.Line);
-                    if ((l.Element != null)) {
+                    token.Element = document.FindByName(token.Name, token.Line);
+                    if ((token.Element != null)) {
                         return;
                     }
                 }
@@ -327,8 +318,7 @@ namespace App {
         /// Runs last, so each Tag records the final resolution.
         /// </summary>
         public void Export() {
-            IEnumerable<Token> enumerable = this.Nodes.Where<Token>(n => (n.Element != null));
-            foreach (Token current in enumerable) {
+            foreach (Token current in this.Nodes.Where<Token>(n => (n.Element != null))) {
                 Tag tag = new Tag();
                 tag.Line = current.Line;
                 tag.UnitKey = this.Context.Key;
