@@ -92,7 +92,7 @@ namespace App
         /// </summary>
         public Element FindByName(string name, int line)
         {
-            Element found = Groups.FirstOrDefault(group => ((Element)group).Key == name);
+            Element found = Groups.FirstOrDefault(group => group.Key == name);
             if (found == null)
             {
                 found = Items.FirstOrDefault(item => item.Key == name);

@@ -13,6 +13,6 @@ namespace App
         /// <summary>
         /// 成员值 - Element.Key holds the member's name
         /// </summary>
-        public new string Key;
+        public string Value;
     }
 }

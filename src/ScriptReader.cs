@@ -174,9 +174,9 @@ namespace App
             {
                 var head = parts[0].Split('{');
                 var group = new Group();
-                ((Element)group).Key = parts[2].Trim();
+                group.Key = parts[2].Trim();
                 group.Id = int.Parse(head[1].Trim());
-                group.Key = parts[3].Trim();
+                group.Value = parts[3].Trim();
 
                 group.Line = lineIndex;
                 CurrentUnit().Groups.Add(group);

@@ -23,8 +23,8 @@ namespace Security.Tests
             var routine = new Item { Key = "r", Line = 12, EndLine = 15 };
             unit.Items.Add(routine);
             var member = new Group();
-            ((Element)member).Key = "m";
-            member.Key = "value";
+            member.Key = "m";
+            member.Value = "value";
             unit.Groups.Add(member);
             var inRoutine = Declare(unit, "a", routine, 0, 0);
             var inUnit = Declare(unit, "b", null, 0, 0);

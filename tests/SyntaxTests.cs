@@ -51,7 +51,7 @@ namespace Security.Tests
         {
             var target = new Document { Code = "B", Level = 2, Key = "b" };
             var member = new Group();
-            ((Element)member).Key = "m";
+            member.Key = "m";
             target.Groups.Add(member);
             var unit = new Document { Code = "A", Level = 1, Key = "a" };
             var declared = new Task { Key = "p" };
